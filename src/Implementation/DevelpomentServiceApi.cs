@@ -143,9 +143,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             }
             catch (Exception ex)
             {
-                // Uses the same log text as the save operation, so a log entry alone does not tell
-                // a failed delete from a failed save.
-                _logger.LogError(ex, "保存部门信息出错:");
+                _logger.LogError(ex, "删除部门信息出错:");
                 return new ResponseBag<string>();
             }
         }
