@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using BelteLin.RPC.Model;
 using BelteLin.RPC.Model.Tenant;
 
 namespace BelteLin.RPC.Abstractions
