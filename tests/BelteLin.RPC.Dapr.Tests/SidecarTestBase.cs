@@ -52,7 +52,7 @@ namespace BelteLin.RPC.Dapr.Tests
 
         protected InMemoryRedisCachingProvider Cache { get; } = new InMemoryRedisCachingProvider();
 
-        protected ConcurrentQueue<(string Category, LogLevel Level, string Message)> Logs { get; } = new ConcurrentQueue<(string, LogLevel, string)>();
+        protected ConcurrentQueue<(LogLevel Level, string Message)> Logs { get; } = new ConcurrentQueue<(LogLevel, string)>();
 
         protected IServiceCollection Services()
         {
@@ -113,16 +113,14 @@ namespace BelteLin.RPC.Dapr.Tests
 
         private sealed class CapturingLoggerProvider : ILoggerProvider, ILogger
         {
-            private readonly ConcurrentQueue<(string, LogLevel, string)> _logs;
-            private readonly string _category;
+            private readonly ConcurrentQueue<(LogLevel, string)> _logs;
 
-            public CapturingLoggerProvider(ConcurrentQueue<(string, LogLevel, string)> logs, string category = null)
+            public CapturingLoggerProvider(ConcurrentQueue<(LogLevel, string)> logs)
             {
                 _logs = logs;
-                _category = category;
             }
 
-            public ILogger CreateLogger(string categoryName) => new CapturingLoggerProvider(_logs, categoryName);
+            public ILogger CreateLogger(string categoryName) => this;
 
             public IDisposable BeginScope<TState>(TState state) => null;
 
@@ -130,7 +128,7 @@ namespace BelteLin.RPC.Dapr.Tests
 
             public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, Func<TState, Exception, string> formatter)
             {
-                _logs.Enqueue((_category, logLevel, formatter(state, exception)));
+                _logs.Enqueue((logLevel, formatter(state, exception)));
             }
 
             public void Dispose()
