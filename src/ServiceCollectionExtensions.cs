@@ -52,8 +52,8 @@ namespace BelteLin.RPC.Dapr
             {
                 // This is a separate snapshot bound directly from the section, not the IOptions
                 // instance; changes the callback makes to it do not reach the registered options.
-                // A missing section yields null here, not defaults.
-                var option = section.Get<RPCDaprOption>();
+                // A missing section yields the defaults.
+                var option = section.Get<RPCDaprOption>() ?? new RPCDaprOption();
                 action(result, option);
             }
             return result;

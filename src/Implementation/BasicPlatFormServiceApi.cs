@@ -6,6 +6,7 @@ using Microsoft.Extensions.Options;
 using BelteLin.RPC.Model.Permission;
 using BelteLin.RefitApi.Model.Permission;
 using BelteLin.RPC.Model.BasicPlatForm.AutoCode;
+using System.Net;
 
 namespace BelteLin.RPC.Dapr.Implementation
 {
@@ -341,9 +342,8 @@ namespace BelteLin.RPC.Dapr.Implementation
             string tenant_id, string user_id, string user_name)
         {
             // A delete issued as a GET with the acting user passed in the query. user_name is
-            // interpolated as given, so names containing reserved URL characters reach the service
-            // altered.
-            string methodpath = $@"simpleflow/businessinstancedelete/delete/{business_instance_id}?tenant_id={tenant_id}&user_id={user_id}&user_name={user_name}";
+            // escaped, so names containing reserved URL characters reach the service intact.
+            string methodpath = $@"simpleflow/businessinstancedelete/delete/{business_instance_id}?tenant_id={tenant_id}&user_id={user_id}&user_name={WebUtility.UrlEncode(user_name)}";
             var httpReq = _dapr.CreateInvokeMethodRequest(HttpMethod.Get, _options.Basicplatform_AppId, methodpath);
             try
             {
@@ -678,7 +678,7 @@ namespace BelteLin.RPC.Dapr.Implementation
         {
             // Both filters default to "". Empty values are still sent, so the service receives
             // "deptId=&search=".
-            string methodpath = $@"deptusers/contacts/list?deptId={deptId}&search={search}";
+            string methodpath = $@"deptusers/contacts/list?deptId={deptId}&search={WebUtility.UrlEncode(search)}";
             var httpReq = _dapr.CreateInvokeMethodRequest(HttpMethod.Get, _options.Basicplatform_AppId, methodpath);
             httpReq.Headers.Authorization = GetAuthenticationHeaderValue(authorization);
             try

@@ -70,6 +70,9 @@ namespace BelteLin.RPC.Dapr.Tests
             await provider.GetRequiredService<ITenantServiceApi>().GetTenantCode("9f1c");
             await provider.GetRequiredService<IDevOpsAdminServiceApi>().GetProcessTenants(Token);
             Assert.Equal(new[] { "tenant-x", "admin-webapi" }, Sidecar.Requests.Select(r => r.AppId));
+
+            Services().AddDaprRPC(Configuration(), (b, option) => seenOption = option);
+            Assert.Equal("tenant", seenOption.Tenant_AppId);
         }
 
         [Fact]
