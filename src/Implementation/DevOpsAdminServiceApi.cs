@@ -75,8 +75,7 @@ namespace BelteLin.RPC.Dapr.Implementation
                 _logger.LogError(ex, "获取流程标准的租户集合接口出错:");
                 // Returned with default contents, so a failed call and an empty success may look
                 // alike to callers.
-                var result = new ResponseBag<Dictionary<string, string>>();
-                return result;
+                return new ResponseBag<Dictionary<string, string>>();
             }
         }
 
@@ -96,8 +95,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "保存业务流程过程数据接口出错:");
-                var result = new ResponseBag<bool>();
-                return result;
+                return new ResponseBag<bool>();
             }
         }
 
@@ -121,8 +119,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "生成租户组织OrgId出错:");
-                var result = new ResponseBag<string>();
-                return result;
+                return new ResponseBag<string>();
             }
         }
         #region 租户组织板块相关
@@ -143,8 +140,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "新增组织出错:");
-                var result = new ResponseBag<TenantOrgCreateDto>();
-                return result;
+                return new ResponseBag<TenantOrgCreateDto>();
             }
         }
 
@@ -162,8 +158,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "修改组织出错:");
-                var result = new ResponseBag<TenantOrgModifyDto>();
-                return result;
+                return new ResponseBag<TenantOrgModifyDto>();
             }
         }
 
@@ -183,8 +178,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "删除组织机构出错:");
-                var result = new ResponseBag<bool>();
-                return result;
+                return new ResponseBag<bool>();
             }
         }
 
@@ -206,8 +200,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "生成组织编码出错:");
-                var result = new ResponseBag<string>();
-                return result;
+                return new ResponseBag<string>();
             }
         }
 
@@ -225,8 +218,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "添加组织用户关系出错:");
-                var result = new ResponseBag<bool>();
-                return result;
+                return new ResponseBag<bool>();
             }
         }
 
@@ -246,8 +238,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "删除组织用户关系出错:");
-                var result = new ResponseBag<bool>();
-                return result;
+                return new ResponseBag<bool>();
             }
         }
 
@@ -269,8 +260,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "新增角色出错:");
-                var result = new ResponseBag<TenantRoleCreateDto>();
-                return result;
+                return new ResponseBag<TenantRoleCreateDto>();
             }
         }
 
@@ -288,8 +278,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "修改角色出错:");
-                var result = new ResponseBag<TenantRoleModifyDto>();
-                return result;
+                return new ResponseBag<TenantRoleModifyDto>();
             }
         }
 
@@ -307,8 +296,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "删除角色出错:");
-                var result = new ResponseBag<bool>();
-                return result;
+                return new ResponseBag<bool>();
             }
         }
 
@@ -330,8 +318,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "角色关联用户出错:");
-                var result = new ResponseBag<bool>();
-                return result;
+                return new ResponseBag<bool>();
             }
         }
 
@@ -351,8 +338,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "移除角色关联用户出错:");
-                var result = new ResponseBag<bool>();
-                return result;
+                return new ResponseBag<bool>();
             }
         }
 
@@ -370,8 +356,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "用户关联角色出错:");
-                var result = new ResponseBag<bool>();
-                return result;
+                return new ResponseBag<bool>();
             }
         }
 
@@ -391,8 +376,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "用户移除关联的角色出错:");
-                var result = new ResponseBag<bool>();
-                return result;
+                return new ResponseBag<bool>();
             }
         }
         #endregion
@@ -412,8 +396,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "外部用户邀请出错:");
-                var result = new ResponseBag<TenantUserInviteCreateOutput>();
-                return result;
+                return new ResponseBag<TenantUserInviteCreateOutput>();
             }
         }
 
@@ -437,8 +420,7 @@ namespace BelteLin.RPC.Dapr.Implementation
                 // Unlike the other handlers, this log text names the operation without the word
                 // for an error. The return is still an empty bag.
                 _logger.LogError(ex, "查询用户信息:");
-                var result = new ResponseBag<UserInfoOutput>();
-                return result;
+                return new ResponseBag<UserInfoOutput>();
             }
         }
         #endregion
@@ -460,8 +442,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, "查询租户信息出错:");
-                var result = new ResponseBag<TenantInfoOutput>();
-                return result;
+                return new ResponseBag<TenantInfoOutput>();
             }
         }
 
