@@ -48,14 +48,14 @@ namespace BelteLin.RPC.Dapr.Implementation
             string url = "tenant/code/" + tenantid;
             // The request is built outside the try, so an error while creating it reaches the
             // caller instead of becoming an empty ResponseBag.
-            var multipleConfigRequest = _dapr.CreateInvokeMethodRequest(
+            var request = _dapr.CreateInvokeMethodRequest(
                     HttpMethod.Get, _options.Tenant_AppId, url);
 
             try
             {
                 // Failures are logged and returned as an empty ResponseBag, so callers must check
                 // ErrorCode and DataContext rather than catch exceptions.
-                return await _dapr.InvokeMethodAsync<ResponseBag<string>>(multipleConfigRequest);
+                return await _dapr.InvokeMethodAsync<ResponseBag<string>>(request);
             }
             catch (Exception e)
             {
@@ -73,12 +73,12 @@ namespace BelteLin.RPC.Dapr.Implementation
             // tenantid goes into the query string without URL encoding, so values with '&' or '='
             // change the request.
             string url = "tenanttemplate/get_tenant_invoice_template_info?tenantid=" + tenantid;
-            var multipleConfigRequest = _dapr.CreateInvokeMethodRequest(
+            var request = _dapr.CreateInvokeMethodRequest(
                    HttpMethod.Get, _options.Tenant_AppId, url);
 
             try
             {
-                return await _dapr.InvokeMethodAsync<ResponseBag<TenantInvoiceTemplateDto>>(multipleConfigRequest);
+                return await _dapr.InvokeMethodAsync<ResponseBag<TenantInvoiceTemplateDto>>(request);
             }
             catch (Exception e)
             {
@@ -98,12 +98,12 @@ namespace BelteLin.RPC.Dapr.Implementation
             // tenants beyond 999 are never returned. An empty category_code is still sent as an
             // empty parameter.
             string url = "tenant/page?pageindex=1&pagesize=999&is_delete=0&category_code=" + category_code;
-            var multipleConfigRequest = _dapr.CreateInvokeMethodRequest(
+            var request = _dapr.CreateInvokeMethodRequest(
                    HttpMethod.Get, _options.Tenant_AppId, url);
 
             try
             {
-                return await _dapr.InvokeMethodAsync<ResponseBag<PageModel<TenantInfo>>>(multipleConfigRequest);
+                return await _dapr.InvokeMethodAsync<ResponseBag<PageModel<TenantInfo>>>(request);
             }
             catch (Exception e)
             {
@@ -120,12 +120,12 @@ namespace BelteLin.RPC.Dapr.Implementation
         {
             // The tenant id forms the last path segment, so it must not contain '/'.
             string url = "tenant/" + id;
-            var multipleConfigRequest = _dapr.CreateInvokeMethodRequest(
+            var request = _dapr.CreateInvokeMethodRequest(
                   HttpMethod.Get, _options.Tenant_AppId, url);
 
             try
             {
-                return await _dapr.InvokeMethodAsync<ResponseBag<TenantInfo>>(multipleConfigRequest);
+                return await _dapr.InvokeMethodAsync<ResponseBag<TenantInfo>>(request);
             }
             catch (Exception e)
             {
@@ -143,12 +143,12 @@ namespace BelteLin.RPC.Dapr.Implementation
             // The code is added to the path without escaping; FindByCode and FindByCodeAsync
             // depend on this call.
             string url = "tenant/bycode/" + code;
-            var multipleConfigRequest = _dapr.CreateInvokeMethodRequest(
+            var request = _dapr.CreateInvokeMethodRequest(
                   HttpMethod.Get,      _options.Tenant_AppId, url);
 
             try
             {
-                return await _dapr.InvokeMethodAsync<ResponseBag<TenantInfo>>(multipleConfigRequest);
+                return await _dapr.InvokeMethodAsync<ResponseBag<TenantInfo>>(request);
             }
             catch (Exception e)
             {
@@ -165,12 +165,12 @@ namespace BelteLin.RPC.Dapr.Implementation
         {
             // tenant_id is sent as a query parameter without encoding.
             string url = "tenant/get_tenant_attribute?tenant_id=" + tenant_id;
-            var multipleConfigRequest = _dapr.CreateInvokeMethodRequest(
+            var request = _dapr.CreateInvokeMethodRequest(
                    HttpMethod.Get, _options.Tenant_AppId, url);
 
             try
             {
-                return await _dapr.InvokeMethodAsync<ResponseBag<TenantAttributeDto>>(multipleConfigRequest);
+                return await _dapr.InvokeMethodAsync<ResponseBag<TenantAttributeDto>>(request);
             }
             catch (Exception e)
             {
