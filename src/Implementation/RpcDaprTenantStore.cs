@@ -254,8 +254,7 @@ namespace BelteLin.RPC.Dapr.Implementation
             if (httpContext != null)
             {
                 object cachedata = httpContext.Items[cacheKey];
-                // The pattern match already rules out null, so the extra check changes nothing.
-                if (cachedata is TenantConfiguration cc && cc != null)
+                if (cachedata is TenantConfiguration cc)
                 {
                     return cc;
                 }
