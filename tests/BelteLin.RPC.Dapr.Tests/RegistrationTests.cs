@@ -1,11 +1,8 @@
-using BelteLin.Caching.Abstractions;
 using BelteLin.Core.MultiTenancy;
 using BelteLin.DependencyInjection;
 using BelteLin.RPC.Abstractions;
 using BelteLin.RPC.Dapr;
 using BelteLin.RPC.Dapr.Implementation;
-using BelteLin.RPC.Dapr.Stubs;
-using Dapr.Client;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -20,11 +17,7 @@ namespace BelteLin.RPC.Dapr.Tests
         [Fact]
         public void AddDaprRPC_RegistersEveryClientAndTheTenantStore()
         {
-            var services = new ServiceCollection();
-            services.AddLogging();
-            services.AddHttpContextAccessor();
-            services.AddSingleton(new DaprClientBuilder().Build());
-            services.AddSingleton<IRedisCachingProvider, InMemoryRedisCachingProvider>();
+            IServiceCollection services = Services();
             services.AddDaprRPC(Configuration());
             using var provider = services.BuildServiceProvider();
 
